@@ -1,0 +1,7 @@
+namespace ThreeDWorld
+{
+    public interface IContentTypeReader
+    {
+        object ReadObject(ContentReader reader);
+    }
+}

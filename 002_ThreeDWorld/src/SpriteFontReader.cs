@@ -1,0 +1,12 @@
+using Microsoft.Xna.Framework.Content;
+
+namespace ThreeDWorld
+{
+    public class SpriteFontReader : ContentTypeReader<SpriteFont>
+    {
+        public override SpriteFont Read(ContentReader reader)
+        {
+            return new SpriteFont(reader);
+        }
+    }
+}
