@@ -113,6 +113,31 @@ namespace ThreeDWorld
             Target = position + direction;
         }
         /// <summary>
+        /// Places the camera at a position
+        /// </summary>
+        /// <param name="position"></param>
+        public void MoveTo(Vector3 position)
+        {
+            UpdatePosition(position);
+        }
+        /// <summary>
+        /// Aims the camera at a point without moving it
+        /// </summary>
+        /// <param name="target"></param>
+        public void LookAt(Vector3 target)
+        {
+            Target = target;
+        }
+        /// <summary>
+        /// Turns the camera about the point it looks at, pitch about its right axis and yaw about the up axis
+        /// </summary>
+        /// <param name="pitch"></param>
+        /// <param name="yaw"></param>
+        public void Rotate(float pitch, float yaw)
+        {
+            RotateAroundTarget(new Vector2(yaw, pitch));
+        }
+        /// <summary>
         /// Rotates the camera pos around the target using arcball controls
         /// </summary>
         /// <param name="delta"></param>

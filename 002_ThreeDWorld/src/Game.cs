@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media.Animation;
 using Microsoft.Xna.Framework;
 using System.Windows.Graphics;
 using Microsoft.Xna.Framework.Graphics;
@@ -40,6 +39,7 @@ namespace ThreeDWorld
             try
             {
                 Update((float)e.DeltaTime.TotalSeconds, (float)e.TotalTime.TotalSeconds);
+                Camera.CalcTransform();
                 Draw((float)e.DeltaTime.TotalSeconds, (float)e.TotalTime.TotalSeconds);
             }
             catch (ObjectDisposedException)

@@ -1,4 +1,3 @@
-using Microsoft.Xna.Framework.Content;
 
 namespace ThreeDWorld
 {

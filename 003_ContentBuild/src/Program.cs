@@ -42,7 +42,7 @@ namespace ContentBuild
                 resElement.ParentNode.RemoveChild(resElement);
             }
             Console.WriteLine("Adding Resources");
-            AddAssets(args[1], args[2]+"\\", origin);
+            AddAssets(args[1], args[2]+Path.DirectorySeparatorChar, origin);
             Console.WriteLine("Saving");
             xmlDoc.Save(args[0]);
         }

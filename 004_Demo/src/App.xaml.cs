@@ -53,9 +53,9 @@ namespace Demo
          try
          {
             string errorMsg = e.ExceptionObject.Message + e.ExceptionObject.StackTrace;
-            // Double quotes become single quotes and CRLF pairs become a literal backslash-n, so
+            // Double quotes become single quotes and line breaks become a literal backslash-n, so
             // the text can sit inside the double-quoted JavaScript string built below.
-            errorMsg = errorMsg.Replace('"', '\'').Replace("\r\n", @"\n");
+            errorMsg = errorMsg.Replace('"', '\'').Replace(Environment.NewLine, @"\n");
 
             // Any failure while reporting is swallowed, so the report itself cannot raise another
             // unhandled exception.
