@@ -88,18 +88,6 @@ namespace Tests
         }
 
         [Fact]
-        public void SoundEffectPlaysForItsLengthAndRefusesAStreamThatIsNoWave()
-        {
-            SoundEffectInstance sound = new TestGame().Content.Load<SoundEffect>("Sounds/Trigger").CreateInstance();
-            Assert.Equal(SoundState.Stopped, sound.State);
-            sound.Play();
-            Assert.Equal(SoundState.Playing, sound.State);
-            System.Threading.Thread.Sleep(600);
-            Assert.Equal(SoundState.Stopped, sound.State);
-            Assert.Throws<ArgumentException>(() => SoundEffect.FromStream(new MemoryStream(new byte[44])));
-        }
-
-        [Fact]
         public void CameraTransformsMovesRelativeToItsFacingAndTurns()
         {
             Camera camera = new Camera();

@@ -129,7 +129,7 @@ namespace Host
         /// <summary>
         /// The translation of the world matrix in vertex shader registers 0 to 3 when the call was made.
         /// </summary>
-        public static string Translation(DrawCall call)
+        static string Translation(DrawCall call)
         {
             return string.Format("({0:0.0}, {1:0.0}, {2:0.0})", call.VertexShaderConstants[12], call.VertexShaderConstants[13], call.VertexShaderConstants[14]);
         }

@@ -150,9 +150,9 @@ namespace Microsoft.Xna.Framework
 
     public class BoundingFrustum
     {
-        public Matrix Matrix { get; private set; }
-
-        public BoundingFrustum(Matrix value) { Matrix = value; }
+        public BoundingFrustum(Matrix value)
+        {
+        }
     }
 
     public struct Rectangle
@@ -164,8 +164,6 @@ namespace Microsoft.Xna.Framework
 
     public struct Color
     {
-        public byte R, G, B, A;
-
-        public static Color Black { get { return new Color { A = 255 }; } }
+        public static Color Black { get { return new Color(); } }
     }
 }
