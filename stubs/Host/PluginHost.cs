@@ -107,20 +107,21 @@ namespace Host
                 string[] range = token.Split(':')[1].Split('-');
                 return new { Key = Enum.Parse<Key>(token.Split(':')[0]), From = int.Parse(range[0]), To = int.Parse(range[range.Length - 1]) };
             }).ToList();
-            int every = int.Parse(args[1]);
+            int frames = int.Parse(args[0]), every = int.Parse(args[1]);
             Microsoft.Xna.Framework.Audio.SoundEffectInstance.Started += sound =>
                 Console.WriteLine("frame {0}: sound started, {1:0.00} s", host.Frame, sound.SoundEffect.Duration.TotalSeconds);
 
             host.Start();
-            for (int frame = 1; frame <= int.Parse(args[0]); frame++)
+            for (int frame = 1; frame <= frames; frame++)
             {
-                if (!host.Step(script.Where(s => s.From <= frame && frame <= s.To).Select(s => s.Key).ToArray()))
+                Key[] held = script.Where(s => s.From <= frame && frame <= s.To).Select(s => s.Key).ToArray();
+                if (!host.Step(held))
                     break;
                 if (frame % every == 0)
                 {
                     List<DrawCall> calls = host.Device.DrawCalls;
                     Console.WriteLine("frame {0}: {1} draws, {2} primitives, keys {3}, camera {4}, player {5}", frame, calls.Count, calls.Sum(c => c.PrimitiveCount),
-                        string.Concat(script.Where(s => s.From <= frame && frame <= s.To).Select(s => s.Key)), Translation(calls[0]), Translation(calls.First(c => !c.Indexed)));
+                        string.Concat(held), Translation(calls[0]), Translation(calls.First(c => !c.Indexed)));
                 }
             }
             host.Stop();
