@@ -136,8 +136,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class IndexBuffer : GraphicsResource
     {
-        internal Array Data;
-
         public int IndexCount { get; private set; }
 
         public IndexBuffer(GraphicsDevice graphicsDevice, IndexElementSize indexElementSize, int indexCount, BufferUsage usage)
@@ -145,7 +143,9 @@ namespace Microsoft.Xna.Framework.Graphics
             IndexCount = indexCount;
         }
 
-        public void SetData<T>(T[] data) { Data = (T[])data.Clone(); }
+        public void SetData<T>(T[] data)
+        {
+        }
     }
 
     public class VertexDeclaration
