@@ -256,7 +256,7 @@ namespace Tests
             }
             Assert.Equal(new[] { new Vector2(0, 0), new Vector2(0.5f, 0), new Vector2(0, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0, 0) }, cells);
             Assert.True(once.Done);
-            Assert.Equal(new Vector2(0, 0.5f), draw(once)[1].TextureCoordinate);
+            Assert.Equal(new Vector2(0.5f, 0.5f), draw(once)[1].TextureCoordinate);
             game.Sprite3DBatch.End();
         }
 

@@ -99,7 +99,7 @@ namespace ThreeDWorld
             while (true)
             {
                 var count = BaseStream.Read(data, offset, length);
-                if (count == 0) throw new Exception("End of stream");
+                if (count == 0 && length != 0) throw new Exception("End of stream");
                 length -= count;
                 offset += count;
 

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
+using Matrix = Microsoft.Xna.Framework.Matrix;
 using System;
 
 namespace ThreeDWorld
@@ -112,6 +113,7 @@ namespace ThreeDWorld
         {
             if (!_VertexBuffer.IsDisposed) _VertexBuffer.Dispose();
             if (!_IndexBuffer.IsDisposed) _IndexBuffer.Dispose();
+            if (!_Effect.IsDisposed) _Effect.Dispose();
         }
     }
 }

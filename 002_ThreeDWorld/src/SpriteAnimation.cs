@@ -88,7 +88,7 @@ namespace ThreeDWorld
                 }
                 else
                 {
-                    if (_I == _Rows * _Columns - 2)
+                    if (_I == _Rows * _Columns - 1)
                     {
                         _Counter = 1.0f;
                         Done = true;

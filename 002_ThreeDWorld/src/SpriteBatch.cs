@@ -160,6 +160,10 @@ namespace ThreeDWorld
             {
                 _IndexBuffer.Dispose();
             }
+            if (!_Effect.IsDisposed)
+            {
+                _Effect.Dispose();
+            }
         }
 
         #endregion

@@ -242,7 +242,7 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
-    public class AlphaTestEffect
+    public class AlphaTestEffect : GraphicsResource
     {
         public bool VertexColorEnabled, FogEnabled;
         public Matrix World, View, Projection;
