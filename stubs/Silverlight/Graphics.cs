@@ -181,8 +181,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class Texture2D : Texture
     {
-        internal byte[] Pixels;
-
         public int Width { get; private set; }
         public int Height { get; private set; }
 
@@ -195,50 +193,39 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class TextureCube : Texture
     {
-        internal readonly byte[][] Faces = new byte[6][];
-
         public int Size { get; private set; }
 
         public TextureCube(GraphicsDevice graphicsDevice, int size, bool mipMap, SurfaceFormat format) { Size = size; }
     }
 
     /// <summary>
-    /// Copies a decoded image's pixels into a texture or a face of a cube texture.
+    /// Copying a decoded image into a texture or a face of a cube texture: the renderer draws nothing, so
+    /// it keeps no pixels.
     /// </summary>
     public static class BitmapImageExtensions
     {
-        public static void CopyTo(this BitmapImage source, Texture2D texture) { texture.Pixels = source.Pixels; }
+        public static void CopyTo(this BitmapImage source, Texture2D texture)
+        {
+        }
 
-        public static void CopyTo(this BitmapImage source, TextureCube texture, CubeMapFace face) { texture.Faces[(int)face] = source.Pixels; }
+        public static void CopyTo(this BitmapImage source, TextureCube texture, CubeMapFace face)
+        {
+        }
     }
 
     public class VertexShader : GraphicsResource
     {
-        internal byte[] Code;
-
         public static VertexShader FromStream(GraphicsDevice graphicsDevice, Stream stream)
         {
-            return new VertexShader { Code = ShaderCode.Read(stream) };
+            return new VertexShader();
         }
     }
 
     public class PixelShader : GraphicsResource
     {
-        internal byte[] Code;
-
         public static PixelShader FromStream(GraphicsDevice graphicsDevice, Stream stream)
         {
-            return new PixelShader { Code = ShaderCode.Read(stream) };
-        }
-    }
-
-    static class ShaderCode
-    {
-        internal static byte[] Read(Stream stream)
-        {
-            MemoryStream code = new MemoryStream();
-            stream.CopyTo(code);
-            return code.ToArray();
+            return new PixelShader();
         }
     }
 

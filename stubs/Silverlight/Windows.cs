@@ -277,8 +277,6 @@ namespace System.Windows.Media.Imaging
 {
     public class BitmapImage
     {
-        internal byte[] Pixels;
-
         public int PixelWidth { get; private set; }
         public int PixelHeight { get; private set; }
 
@@ -287,7 +285,6 @@ namespace System.Windows.Media.Imaging
             ImageResult image = ImageResult.FromStream(streamSource, ColorComponents.RedGreenBlueAlpha);
             PixelWidth = image.Width;
             PixelHeight = image.Height;
-            Pixels = image.Data;
         }
     }
 }
