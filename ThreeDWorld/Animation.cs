@@ -7,7 +7,7 @@ namespace ThreeDWorld
         #region Fields
 
         Sequence _Seq;
-        int _I;
+        int _Frame;
         float _Amount;
 
         #endregion
@@ -49,7 +49,7 @@ namespace ThreeDWorld
 
         public void Reset()
         {
-            _I = _Seq.StartFrame;
+            _Frame = _Seq.StartFrame;
             _Amount = 0;
 
             Done = _Seq.StartFrame == _Seq.EndFrame;
@@ -61,15 +61,14 @@ namespace ThreeDWorld
 
         public void Update(KeyFrameMesh mesh, float elapsedTime)
         {
-            int v = _I;
-            int v2 = _I + 1;
+            int nextFrame = _Frame + 1;
 
-            if (v == _Seq.EndFrame)
+            if (_Frame == _Seq.EndFrame)
             {
-                v2 = _Seq.StartFrame;
+                nextFrame = _Seq.StartFrame;
             }
 
-            Bounds = mesh.KeyFrames[v].LerpBounds(mesh.KeyFrames[v2], _Amount);
+            Bounds = mesh.KeyFrames[_Frame].LerpBounds(mesh.KeyFrames[nextFrame], _Amount);
 
             if (Done) return;
 
@@ -79,20 +78,20 @@ namespace ThreeDWorld
             {
                 if (_Seq.Looping)
                 {
-                    if (_I == _Seq.EndFrame)
+                    if (_Frame == _Seq.EndFrame)
                     {
-                        _I = _Seq.StartFrame;
+                        _Frame = _Seq.StartFrame;
                     }
                     else
                     {
-                        _I++;
+                        _Frame++;
                     }
 
                     _Amount = 0;
                 }
                 else
                 {
-                    if (_I == _Seq.EndFrame - 1)
+                    if (_Frame == _Seq.EndFrame - 1)
                     {
                         _Amount = 1;
 
@@ -100,22 +99,21 @@ namespace ThreeDWorld
                     }
                     else
                     {
-                        _I++;
+                        _Frame++;
 
                         _Amount = 0;
                     }
                 }
             }
 
-            v = _I;
-            v2 = _I + 1;
+            nextFrame = _Frame + 1;
 
-            if (v == _Seq.EndFrame)
+            if (_Frame == _Seq.EndFrame)
             {
-                v2 = _Seq.StartFrame;
+                nextFrame = _Seq.StartFrame;
             }
 
-            Bounds = mesh.KeyFrames[v].LerpBounds(mesh.KeyFrames[v2], _Amount);
+            Bounds = mesh.KeyFrames[_Frame].LerpBounds(mesh.KeyFrames[nextFrame], _Amount);
         }
 
         #endregion
@@ -124,15 +122,14 @@ namespace ThreeDWorld
 
         public void Draw(KeyFrameMesh mesh)
         {
-            int v = _I;
-            int v2 = _I + 1;
+            int nextFrame = _Frame + 1;
 
-            if (v == _Seq.EndFrame)
+            if (_Frame == _Seq.EndFrame)
             {
-                v2 = _Seq.StartFrame;
+                nextFrame = _Seq.StartFrame;
             }
 
-            mesh.Draw(v, v2, _Amount);
+            mesh.Draw(_Frame, nextFrame, _Amount);
         }
 
         #endregion

@@ -55,10 +55,7 @@ namespace ThreeDWorld
 
         public void Draw(int index1, int index2, float amount)
         {
-            var f = KeyFrames[index1];
-            var l = KeyFrames[index2];
-
-            f.Lerp(l, _Vertices, _Indices, amount);
+            KeyFrames[index1].Lerp(KeyFrames[index2], _Vertices, _Indices, amount);
             _VertexBuffer.SetData(_Vertices);
             try
             {

@@ -72,9 +72,9 @@ namespace ThreeDWorld
             Matrix View = Camera.View;
             Matrix Projection = Camera.Projection;
 
-            DepthStencilState d = GraphicsDevice.DepthStencilState;
-            BlendState b = GraphicsDevice.BlendState;
-            RasterizerState r = GraphicsDevice.RasterizerState;
+            DepthStencilState savedDepthStencilState = GraphicsDevice.DepthStencilState;
+            BlendState savedBlendState = GraphicsDevice.BlendState;
+            RasterizerState savedRasterizerState = GraphicsDevice.RasterizerState;
 
             GraphicsDevice.DepthStencilState = DepthStencilState.None;
             GraphicsDevice.BlendState = BlendState.Opaque;
@@ -101,9 +101,9 @@ namespace ThreeDWorld
                 GraphicsDevice.SetVertexBuffer(null);
                 GraphicsDevice.Indices = null;
 
-                GraphicsDevice.DepthStencilState = d;
-                GraphicsDevice.BlendState = b;
-                GraphicsDevice.RasterizerState = r;
+                GraphicsDevice.DepthStencilState = savedDepthStencilState;
+                GraphicsDevice.BlendState = savedBlendState;
+                GraphicsDevice.RasterizerState = savedRasterizerState;
             }
         }
 

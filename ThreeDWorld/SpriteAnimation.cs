@@ -21,7 +21,7 @@ namespace ThreeDWorld
         private int _Rows, _Columns;
         private int _CellWidth, _CellHeight;
         private int _Speed;
-        private int _I;
+        private int _Cell;
         private float _Counter;
         private bool _Looping;
         #endregion
@@ -63,7 +63,7 @@ namespace ThreeDWorld
         /// </summary>
         public void Reset()
         {
-            _I = 0;
+            _Cell = 0;
             _Counter = 0.0f;
 
             Done = _Rows == 1 && _Columns == 1;
@@ -83,19 +83,19 @@ namespace ThreeDWorld
             {
                 if (_Looping)
                 {
-                    _I = (_I + 1) % (_Rows * _Columns);
+                    _Cell = (_Cell + 1) % (_Rows * _Columns);
                     _Counter = 0.0f;
                 }
                 else
                 {
-                    if (_I == _Rows * _Columns - 1)
+                    if (_Cell == _Rows * _Columns - 1)
                     {
                         _Counter = 1.0f;
                         Done = true;
                     }
                     else
                     {
-                        _I++;
+                        _Cell++;
                         _Counter = 0.0f;
                     }
                 }
@@ -109,10 +109,10 @@ namespace ThreeDWorld
         {
             if (Visible)
             { 
-                int i = _I / _Columns;
-                int j = _I % _Columns;
+                int row = _Cell / _Columns;
+                int column = _Cell % _Columns;
                 
-                this.Sprite3DBatch.Draw(_Sheet, Position, Size, new Rectangle(j * _CellWidth, i * _CellHeight, _CellWidth, _CellHeight), Color, Alpha, BlendState);
+                this.Sprite3DBatch.Draw(_Sheet, Position, Size, new Rectangle(column * _CellWidth, row * _CellHeight, _CellWidth, _CellHeight), Color, Alpha, BlendState);
             }
         }
         #endregion

@@ -129,9 +129,9 @@ namespace ThreeDWorld
                 GraphicsDevice.SetVertexBuffer(_VertexBuffer);
                 GraphicsDevice.Indices = _IndexBuffer;
 
-                foreach (EffectPass p in _Effect.CurrentTechnique.Passes)
+                foreach (EffectPass pass in _Effect.CurrentTechnique.Passes)
                 {
-                    p.Apply();
+                    pass.Apply();
 
                     GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 4, 0, 2);
                 }

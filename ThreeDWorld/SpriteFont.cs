@@ -35,7 +35,7 @@ namespace ThreeDWorld
             Vector2 size = Vector2.Zero;
             for (int i = 0; i < text.Length; i++)
             {
-                int index = (int)text[i] - 32;
+                int index = text[i] - 32;
                 if (index < 0 || index >= _Rectangles.Length) continue;
                 // Get source and desination
                 Rectangle r = _Rectangles[index];
@@ -49,7 +49,7 @@ namespace ThreeDWorld
             Vector2 textureSize = new Vector2(_Texture.Width, _Texture.Height);
             for (int i = 0; i < text.Length; i++)
             {
-                int index = (int)text[i] - 32;
+                int index = text[i] - 32;
                 if (index < 0 || index >= _Rectangles.Length) continue;
                 Rectangle r = _Rectangles[index];
                 Vector2 letterPosition = new Vector2(r.X, r.Y);
