@@ -34,13 +34,13 @@ namespace Demo
       /// <summary>
       /// Signed vertical speed in units per second; positive values move the player up.
       /// </summary>
-      private float _Gravity;
+      private float _VerticalSpeed;
       /// <summary>
       /// Player height as last recorded while grounded; the fall check measures against it.
       /// </summary>
-      private float _Y;
+      private float _GroundY;
       /// <summary>
-      /// Remaining jump impulse, added into _Gravity and reduced by 100 on every update.
+      /// Remaining jump impulse, added into _VerticalSpeed and reduced by 100 on every update.
       /// </summary>
       private float _UpForce;
       private bool _Reset;
@@ -138,10 +138,10 @@ namespace Demo
          }
 
          // Gravity.
-         _Gravity = System.Math.Max(-5000.0f, _Gravity - 100.0f + _UpForce);
+         _VerticalSpeed = System.Math.Max(-5000.0f, _VerticalSpeed - 100.0f + _UpForce);
          _UpForce = System.Math.Max(0, _UpForce - 100.0f);
          // Rising also plays the moving animation.
-         if (_Gravity > 1.0f)
+         if (_VerticalSpeed > 1.0f)
          {
             walking = true;
          }
@@ -155,12 +155,12 @@ namespace Demo
             _PlayerAnimation.Sequence = new Sequence(0, 10, 6, true);
          }
 
-         _PlayerOrientation.Position += Vector3.UnitY * _Gravity * elapsedTime;
-         // _Y follows the player only on frames that began grounded, so it stays at the take-off
+         _PlayerOrientation.Position += Vector3.UnitY * _VerticalSpeed * elapsedTime;
+         // _GroundY follows the player only on frames that began grounded, so it stays at the take-off
          // height during a jump or fall.
          if (_OnGround)
          {
-            _Y = _PlayerOrientation.Position.Y;
+            _GroundY = _PlayerOrientation.Position.Y;
          }
 
          // Cleared before collision, so that only an upward push out of a primitive in this frame
@@ -182,9 +182,9 @@ namespace Demo
 
          this.Camera.LookAt(_PlayerOrientation.Position);
 
-         // Once the player is more than 1000 units below _Y, the sound starts and the early return
+         // Once the player is more than 1000 units below _GroundY, the sound starts and the early return
          // at the top of Update waits for it to stop.
-         if (_PlayerOrientation.Position.Y - _Y < -1000.0f)
+         if (_PlayerOrientation.Position.Y - _GroundY < -1000.0f)
          {
             _Reset = true;
             _TriggerSound.Play();
@@ -255,11 +255,11 @@ namespace Demo
 
          // Draw text.
          this.SpriteBatch.Begin();
-         foreach (string t in text)
+         foreach (string line in text)
          {
-            this.SpriteBatch.DrawText(_Font, t, textPosition, Vector3.Zero, 1.0f);
+            this.SpriteBatch.DrawText(_Font, line, textPosition, Vector3.Zero, 1.0f);
             // Each line is placed below the previous one by that line's measured height.
-            textPosition.Y += _Font.MeasureText(t).Y;
+            textPosition.Y += _Font.MeasureText(line).Y;
          }
          this.SpriteBatch.End();
       }
@@ -272,10 +272,10 @@ namespace Demo
 
          this.Camera.MoveTo(new Vector3(-800, 500, 800));
          this.Camera.LookAt(_PlayerOrientation.Position);
-         _Gravity = 0.0f;
-         // Starting _Y at spawn height makes the fall check measure from the start point until the
+         _VerticalSpeed = 0.0f;
+         // Starting _GroundY at spawn height makes the fall check measure from the start point until the
          // first landing.
-         _Y = _PlayerOrientation.Position.Y;
+         _GroundY = _PlayerOrientation.Position.Y;
          _UpForce = 0.0f;
          _SDown = false;
          _Reset = false;
@@ -289,17 +289,17 @@ namespace Demo
          // The camera's box is rebuilt for every primitive, so each test sees earlier pushes. An
          // overlap moves the camera only along Y by the reported distance, whatever axis is
          // reported.
-         foreach (Primitive p in _Map.Primitives)
+         foreach (Primitive primitive in _Map.Primitives)
          {
             // Get camera and primitive bounds.
-            BoundingBox pb = new BoundingBox(this.Camera.Position - size, this.Camera.Position + size);
-            BoundingBox db = p.Bounds;
+            BoundingBox cameraBounds = new BoundingBox(this.Camera.Position - size, this.Camera.Position + size);
+            BoundingBox primitiveBounds = primitive.Bounds;
 
             // See if we collide with the primitive.
             int axis;
             float direction;
             float distance;
-            if (BoundsHelper.Collide(pb, db, out axis, out direction, out distance))
+            if (BoundsHelper.Collide(cameraBounds, primitiveBounds, out axis, out direction, out distance))
             {
                this.Camera.MoveTo(this.Camera.Position + Vector3.UnitY * distance);
             }
@@ -316,17 +316,17 @@ namespace Demo
 
          // The player's box is 50 wide, 30 tall and 50 deep, rebuilt for every primitive, so
          // corrections build up across primitives.
-         foreach (Primitive p in _Map.Primitives)
+         foreach (Primitive primitive in _Map.Primitives)
          {
             // Get player and primitive bounds.
-            BoundingBox pb = new BoundingBox(_PlayerOrientation.Position - size, _PlayerOrientation.Position + size);
-            BoundingBox db = p.Bounds;
+            BoundingBox playerBounds = new BoundingBox(_PlayerOrientation.Position - size, _PlayerOrientation.Position + size);
+            BoundingBox primitiveBounds = primitive.Bounds;
 
             // See if we collide with the primitive.
             int axis;
             float direction;
             float distance;
-            if (BoundsHelper.Collide(pb, db, out axis, out direction, out distance))
+            if (BoundsHelper.Collide(playerBounds, primitiveBounds, out axis, out direction, out distance))
             {
                Vector3 position = _PlayerOrientation.Position;
 
@@ -346,7 +346,7 @@ namespace Demo
                   // Any vertical contact, with a floor or a ceiling, cancels both the jump impulse
                   // and the vertical speed.
                   _UpForce = 0;
-                  _Gravity = 0;
+                  _VerticalSpeed = 0;
                }
                else
                {
