@@ -15,14 +15,14 @@ namespace AssetImporter
 				string output     = args[1];  // Output directory to place asset in
 				string sourceFile = args[2];  // Path of asset
 				string importer   = args[3];  // Full type name of the importer
-				string args2      = args[4];  // Arguments for importer
+				string arguments  = args[4];  // Arguments for importer
 				
 				Console.WriteLine();
 				Console.WriteLine("-------------------------------------------------------");
 				Console.WriteLine("OutputDirectory - '{0}'", output);
 				Console.WriteLine("SourceAsset - '{0}'", sourceFile);
 				Console.WriteLine("Importer - '{0}'", importer);
-				Console.WriteLine("Arguments - '{0}'", args2);
+				Console.WriteLine("Arguments - '{0}'", arguments);
 				Console.WriteLine("-------------------------------------------------------");
 				Console.WriteLine();
 
@@ -40,7 +40,7 @@ namespace AssetImporter
 				Console.WriteLine();
 				Console.WriteLine("Importing Asset - '{0}'", sourceFile);
 				
-				content_importer.Arguments = args2;
+				content_importer.Arguments = arguments;
 				
 				_Context.ImportObject(asset, content_importer);
 				
